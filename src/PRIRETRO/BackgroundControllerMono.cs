@@ -144,18 +144,14 @@ namespace PRIRETRO
 
         public async UniTask Update1()
         {
-            if (queueBg.TryPeek(out var peekedBGUnsafe))
+            if (queueBg.TryPeek(out var peekedBGUnsafe) && peekedBGUnsafe.ChangeMode == BackgroundChangeMode.ENQUEUE && !this.MAIN.IsNull())
             {
-                // In ENQUEUE mode the current main is meant to be shown, or have played its
-                // content, and have stopped playing before the next change.
-                peekedBGUnsafe.ChangeMode.When(BackgroundChangeMode.ENQUEUE).Then(
-                    async () =>
-                    {
-                        this.transitionActiveFlag = true;
-                        await UniTask.Yield();
-                        await UniTask.WaitUntil(() => this.MAIN.WasShown || this.MAIN.WasContentFullyPlayed);
-                        await UniTask.WaitUntil(() => !this.MAIN.IsPlayingContent());
-                    });
+                // In ENQUEUE mode the current main is to be shown, or have played its content, and
+                // have stopped playing before the next change. A place with no main goes on at once.
+                this.transitionActiveFlag = true;
+                await UniTask.Yield();
+                await UniTask.WaitUntil(() => this.MAIN.WasShown || this.MAIN.WasContentFullyPlayed);
+                await UniTask.WaitUntil(() => !this.MAIN.IsPlayingContent());
             }
 
             // Raised before any await so the next Update frame cannot start a second transition.
@@ -327,6 +323,7 @@ namespace PRIRETRO
         {
             TypeBackgroundHandlerBaseMono handler = InstantiateGOByObjectData(obj);
             handler.SetBackground(obj);
+            handler.SetStrategy(GetEffectCopyOrDefault(null));
             handler.InstaTransitionToShown();
             handler.StartPlayContentAsync(default).Forget();
             return handler;

@@ -78,7 +78,7 @@ namespace PRIRETRO
             // Waits for the tween to finish its loops. An endless bounce only ends through
             // cancellation or an external kill.
             await UniTask.WaitUntil(
-                condition: () => _tweener == null || _tweener.IsComplete() || cancellationToken.IsNullOrCanceled());
+                predicate: () => _tweener == null || _tweener.IsComplete() || cancellationToken.IsNullOrCanceled());
             _tweener?.Complete();
 
             if (_transformTarget != null)

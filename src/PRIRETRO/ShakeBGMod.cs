@@ -63,12 +63,14 @@ namespace PRIRETRO
         public UniTask StopAndDestroyAsync(CancellationToken cancellationToken)
         {
             _tweener?.Kill(true);
+            Destroy();
             return UniTask.CompletedTask;
         }
 
         public void StopAndDestroyInstant()
         {
             _tweener?.Kill(true);
+            Destroy();
         }
 
         /// <summary>

@@ -182,7 +182,7 @@ namespace PRIRETRO
                 return;
             }
 
-            var link = token.LinkWithEx(GetCancellationTokenOnDestroy());
+            var link = token.LinkWithEx(this.GetCancellationTokenOnDestroy());
             videoPlayer?.Play();
             var endReach = false;
             videoPlayer.loopPointReached += source =>
@@ -208,6 +208,9 @@ namespace PRIRETRO
 
         public override void FinishPlayingContent()
         {
+            videoPlayer?.Pause();
+            WasShown = true;
+            WasContentFullyPlayed = true;
         }
 
         /// <summary>

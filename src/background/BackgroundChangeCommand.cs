@@ -34,9 +34,8 @@ namespace Background
                 return UniTask.FromResult(false);
             }
 
-            // The prior name comes from the requested Place, while the place is the manager's last
-            // used one.
-            _prevArgs = new CommandBackgroundArgs { BgId = _requestArgs.Place?.GetBGObjectName(), Place = _backgroundManager.GetLastUsedBGPlaceOrDefault() };
+            // The prior name and the place to restore it on both come from the requested Place.
+            _prevArgs = new CommandBackgroundArgs { BgId = _requestArgs.Place?.GetBGObjectName(), Place = _requestArgs.Place };
             // Modes other than REPLACE and ENQUEUE do nothing but still report success.
             if (_requestArgs.ChangeMode == BackgroundChangeMode.REPLACE)
             {

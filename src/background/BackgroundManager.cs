@@ -117,6 +117,7 @@ namespace Background
 		public PlaceBackgroundArgs CreatePlaceBackgroundArgsFromBGId(string bgId)
 		{
 			var placeBackgroundArgs = new PlaceBackgroundArgs();
+			placeBackgroundArgs.BgId = bgId;
 			var bgData = CreateBGTypeDataFromBGId(bgId);
 			placeBackgroundArgs.typeData = bgData;
 

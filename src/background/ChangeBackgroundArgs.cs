@@ -7,7 +7,7 @@ namespace Background
 		/// <summary>
 		/// Only REPLACE, ENQUEUE and REMOVE are acted on by the manager.
 		/// </summary>
-		public BackgroundChangeMode ChangeMode;
+		public BackgroundChangeMode ChangeMode = BackgroundChangeMode.REPLACE;
 		/// <summary>
 		/// When set, takes precedence over PlaceName.
 		/// </summary>
