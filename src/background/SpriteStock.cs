@@ -1,7 +1,4 @@
 using System;
-using System.Collections.Generic;
-using Architecture;
-using JetBrains.Annotations;
 using UnityEngine;
 
 namespace Background
@@ -10,18 +7,13 @@ namespace Background
     /// Sprites by name, looked up by BackgroundManager.
     /// </summary>
     [CreateAssetMenu(fileName = "SpriteStock", menuName = "Stocks/SpriteStock")]
-    public class SpriteStock : ScriptableObject
+    public class SpriteStock : NamedLibrary<SpriteStockEntry>
     {
-        public List<SpriteStockEntry> entries = new List<SpriteStockEntry>();
-
-        [CanBeNull]
-        public SpriteStockEntry GetLibraryEntryByName(string name) => entries.Find(e => e.Name.EqualsEx(name));
     }
 
     [Serializable]
-    public class SpriteStockEntry
+    public class SpriteStockEntry : NamedLibraryEntry
     {
-        public string Name;
         public Sprite Sprite;
     }
 }

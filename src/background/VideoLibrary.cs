@@ -1,7 +1,4 @@
 using System;
-using System.Collections.Generic;
-using Architecture;
-using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Video;
 
@@ -11,18 +8,13 @@ namespace Background
     /// Video clips by name, looked up by BackgroundManager before the sprites.
     /// </summary>
     [CreateAssetMenu(fileName = "VideoLibrary", menuName = "Stocks/VideoLibrary")]
-    public class VideoLibrary : ScriptableObject
+    public class VideoLibrary : NamedLibrary<VideoLibraryEntry>
     {
-        public List<VideoLibraryEntry> entries = new List<VideoLibraryEntry>();
-
-        [CanBeNull]
-        public VideoLibraryEntry GetLibraryEntryByName(string name) => entries.Find(e => e.Name.EqualsEx(name));
     }
 
     [Serializable]
-    public class VideoLibraryEntry
+    public class VideoLibraryEntry : NamedLibraryEntry
     {
-        public string Name;
         public VideoClip Data;
     }
 }
