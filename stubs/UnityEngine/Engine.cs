@@ -325,7 +325,6 @@ namespace UnityEngine
             private readonly ConcurrentQueue<(SendOrPostCallback, object)> _posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
 
             public override void Post(SendOrPostCallback d, object state) => _posted.Enqueue((d, state));
-            public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
 
             public void Run()
             {
