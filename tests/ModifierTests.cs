@@ -24,6 +24,15 @@ namespace Tests
         }
 
         [Fact]
+        public void BounceThatEndedItsLoopsStopsWithWait()
+        {
+            Run("mod bounce bot1 1 0 -50 0.3", "wait 0.5", "stop BOUNCE bot1 wait", "wait 0.1");
+
+            Assert.Equal(Vector3.zero, Position);
+            Assert.Equal("", Modifiers);
+        }
+
+        [Fact]
         public void ShakeMovesTheContentAndLeavesTheListWhenStopped()
         {
             Run("mod shake bot1 5 10", "wait 0.33");

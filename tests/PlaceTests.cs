@@ -1,4 +1,5 @@
 using Background;
+using Cysharp.Threading.Tasks;
 using Xunit;
 
 namespace Tests
@@ -48,6 +49,26 @@ namespace Tests
             Run($"bg sea REPLACE main {transition}", "wait 0.1");
 
             Assert.Equal(expected, Children("main"));
+        }
+
+        [Fact]
+        public void NewFadeTakesOverARunningOne()
+        {
+            var fade = Read(() => Scene.Container.Resolve<PRIRETRO.TransitionEffectsStock>().GetByIdOrDefault("default").GetCopy());
+            var effect = Read(() => new UnityEngine.GameObject("effect").AddComponent<Coffee.UIEffects.UITransitionEffect>());
+            Engine(() =>
+            {
+                fade.InjectGoParent(effect.gameObject);
+                fade.OnInstantinated();
+                fade.SetEffectFactor(0);
+                fade.TransitionToEffectFactorAsync(1, default).Forget();
+            });
+            Run("wait 0.5");
+            Engine(() => fade.TransitionToEffectFactorAsync(0, default).Forget());
+            Run("wait 0.2");
+
+            Assert.InRange(Read(() => effect.effectFactor), 0.2f, 0.5f);
+            Assert.True(Read(() => fade.IsTransitioning()));
         }
 
         [Fact]
@@ -111,6 +132,27 @@ namespace Tests
             Scene.Manager.DefaultLoop = true;
             Run("bg clip REPLACE main", "wait 5");
             Assert.True(Read(() => Scene.Place("main").IsMainPlayingContent()));
+        }
+
+        [Fact]
+        public void ReplacedVideoReleasesItsTexture()
+        {
+            Run("bg clip REPLACE bot1", "wait 1.5");
+            var texture = Read(() => Scene.ContentParents["bot1"].GetChild(0).GetComponent<UnityEngine.Video.VideoPlayer>().targetTexture);
+            Assert.True(Read(() => texture.IsCreated()));
+
+            Run("bg sea REPLACE bot1", "wait 2.2");
+            Assert.Equal("Sprite sea=1", Children("bot1"));
+            Assert.False(Read(() => texture.IsCreated()));
+        }
+
+        [Fact]
+        public void ChangeWithNoHandlerForItsDataIsDroppedAndLaterChangesGoOn()
+        {
+            Engine(() => Scene.Place("bot1").ChangeBackground(new PlaceBackgroundArgs { BgId = "texture", typeData = new UnityEngine.Texture2D(1, 1) }));
+            Run("wait 0.1", "bg sea REPLACE bot1", "wait 1.1");
+
+            Assert.Equal("Sprite sea=1", Children("bot1"));
         }
 
         private static void Engine(System.Action action) => UnityEngine.Engine.Invoke(action);

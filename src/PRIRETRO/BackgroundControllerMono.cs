@@ -96,7 +96,7 @@ namespace PRIRETRO
                 UnityEngine.Debug.LogWarning("There are no background handlers prefabs assigned", this);
             }
 
-            if (this.backgroundPlaceName == null)
+            if (string.IsNullOrEmpty(this.backgroundPlaceName))
             {
                 UnityEngine.Debug.LogError("Set bg place name ", this);
             }
@@ -208,6 +208,14 @@ namespace PRIRETRO
             // Placed last among contentParent's children, so it is drawn above the outgoing
             // handler.
             this.MAIN = InstantiateByBGData(CurrentTransitionBGArgs.typeData);
+            if (this.MAIN.IsNull())
+            {
+                // No handler prefab for this data: the change is dropped and the old main stays.
+                this.MAIN = this.THROWAWAY;
+                this.THROWAWAY = null;
+                this.transitionActiveFlag = false;
+                return;
+            }
 
             // Object name is the data type name and the id, for example "Sprite" + " " + BgId.
             this.MAIN.name = CurrentTransitionBGArgs.typeData.GetType().Name + " " + CurrentTransitionBGArgs.BgId;
@@ -354,7 +362,7 @@ namespace PRIRETRO
         private TypeBackgroundHandlerBaseMono InstantiateByBGData(UnityEngine.Object backgroundData)
         {
             TypeBackgroundHandlerBaseMono handler = InstantiateGOByObjectData(backgroundData);
-            handler.gameObject.transform.SetSiblingIndex(contentParent.childCount + 1);
+            handler?.gameObject.transform.SetSiblingIndex(contentParent.childCount + 1);
             return handler;
         }
 
@@ -397,6 +405,7 @@ namespace PRIRETRO
             if (token.IsNullOrCanceled())
             {
                 await StopCompleteRemoveBackgroundModifierAsync(modifier.Id, true, _modifierCts.Token);
+                return;
             }
 
             if (immediateCts.IsNullOrCanceled())

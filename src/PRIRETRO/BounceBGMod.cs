@@ -75,10 +75,11 @@ namespace PRIRETRO
                 return;
             }
 
-            // Waits for the tween to finish its loops. An endless bounce only ends through
-            // cancellation or an external kill.
+            // Waits for the tween to finish its loops; a tween auto-killed at its end or with its
+            // linked object is no longer active. An endless bounce only ends through cancellation
+            // or an external kill.
             await UniTask.WaitUntil(
-                predicate: () => _tweener == null || _tweener.IsComplete() || cancellationToken.IsNullOrCanceled());
+                predicate: () => _tweener == null || !_tweener.IsActive() || _tweener.IsComplete() || cancellationToken.IsNullOrCanceled());
             _tweener?.Complete();
 
             if (_transformTarget != null)

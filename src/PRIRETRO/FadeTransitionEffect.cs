@@ -51,13 +51,13 @@ namespace PRIRETRO
                 await UniTask.Yield();
             }
 
-            _ctsTransition = _ctsTransition.RefreshAndLinkWithEx(cancellationToken);
+            var ctsTransition = _ctsTransition = _ctsTransition.RefreshAndLinkWithEx(cancellationToken);
             SetTransitionEffectTargetTo(showNormalized);
             var startingValue = uiTransition.effectFactor;
             var startTime = Time.time;
-            // Loop exits on cancel of the caller's token only; canceling _ctsTransition alone does
-            // not stop it.
-            while (uiTransition.effectFactor != transitionTarget && !cancellationToken.IsNullOrCanceled())
+            // Loop exits on cancel of the caller's token, or when a new transition or Finish cancels
+            // this one's source.
+            while (uiTransition.effectFactor != transitionTarget && !ctsTransition.IsNullOrCanceled())
             {
                 // Progress is seconds elapsed over duration, used as a max step: with duration 2
                 // and 1s elapsed, the factor moves at most 0.5 from its start. A duration of 0
@@ -67,11 +67,13 @@ namespace PRIRETRO
                 await UniTask.Yield(PlayerLoopTiming.Update);
             }
 
-            _ctsTransition = null;
-            if (cancellationToken.IsNullOrCanceled())
+            if (ctsTransition.IsNullOrCanceled())
             {
                 return;
             }
+
+            _ctsTransition = null;
+            ctsTransition.Dispose();
 
             // The component may have been destroyed with its GameObject while awaiting.
             if (!uiTransition.IsNull())

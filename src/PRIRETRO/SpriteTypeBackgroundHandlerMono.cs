@@ -38,7 +38,8 @@ namespace PRIRETRO
                 return;
             }
             // Linked to destruction so the fade stops when this object is destroyed.
-            var link = token.LinkWithEx(this.GetCancellationTokenOnDestroy()).Token;
+            using var linkCts = token.LinkWithEx(this.GetCancellationTokenOnDestroy());
+            var link = linkCts.Token;
             await TransitionStrategy.TransitionToEffectFactorAsync(1, link);
             await UniTask.WaitUntil(() => !TransitionStrategy.IsTransitioning(), PlayerLoopTiming.Update, link);
             // Checks only the caller's token; if the object was destroyed, the wait above throws

@@ -56,7 +56,7 @@ namespace PRIRETRO
 
             _ctsShowing?.CancelDisposeEx();
             _ctsPrepare?.CancelDisposeEx();
-            videoPlayer?.targetTexture?.DiscardContents();
+            videoPlayer?.targetTexture?.Release();
         }
 
         public override async UniTask PrepareToShowAsync(CancellationToken token)
@@ -77,15 +77,16 @@ namespace PRIRETRO
             ctsPrepare.Token.Register(() => _ctsPrepare = null);
             gameObject.SetActive(true);
             var prep = false;
-            // The handler is added on every preparation and never removed, so handlers pile up on
-            // the player.
-            videoPlayer.prepareCompleted += source =>
+            // The handler is added for this preparation and removed once it has completed.
+            VideoPlayer.EventHandler onPrepared = source =>
             {
                 prep = true;
             };
+            videoPlayer.prepareCompleted += onPrepared;
 
             videoPlayer?.Prepare();
             await UniTask.WaitUntil(() => prep, PlayerLoopTiming.Update, ctsPrepare.Token);
+            videoPlayer.prepareCompleted -= onPrepared;
             await UniTask.Yield();
 
             if (token.IsNullOrCanceled())
@@ -185,12 +186,14 @@ namespace PRIRETRO
             var link = token.LinkWithEx(this.GetCancellationTokenOnDestroy());
             videoPlayer?.Play();
             var endReach = false;
-            videoPlayer.loopPointReached += source =>
+            VideoPlayer.EventHandler onEndReached = source =>
             {
                 endReach = true;
             };
+            videoPlayer.loopPointReached += onEndReached;
 
             await UniTask.WaitUntil(() => endReach, PlayerLoopTiming.Update, link.Token);
+            videoPlayer.loopPointReached -= onEndReached;
 
             if (link.IsNullOrCanceled())
             {
@@ -263,8 +266,8 @@ namespace PRIRETRO
 
         private void SetVideo(VideoClip clip)
         {
-            // A new render texture is made each time a clip is set; the previous one is not
-            // released here.
+            // A new render texture is made each time a clip is set; the previous one is released.
+            videoPlayer.targetTexture?.Release();
             RenderTexture renderTexture = CreateTexture();
             rawImage.texture = renderTexture;
             videoPlayer.targetTexture = renderTexture;

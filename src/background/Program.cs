@@ -48,9 +48,11 @@ namespace background
 			{
 				string program = Environment.ExpandEnvironmentVariables(args[1]);
 				// Takes the raw command line after the program name and one separator, so the
-				// remaining arguments keep their quoting. Example: "background notepad a.txt"
-				// gives "a.txt".
-				string commands = (args.Length > 2) ? Environment.CommandLine.Substring(Environment.CommandLine.IndexOf(args[1]) + args[1].Length + 1) : string.Empty;
+				// remaining arguments keep their quoting. The name is looked for after this tool's own
+				// path, which may contain it. Example: "background notepad a.txt" gives "a.txt".
+				string line = Environment.CommandLine;
+				int afterTool = line.IndexOf(' ', line.StartsWith("\"") ? line.IndexOf('"', 1) : 0);
+				string commands = (args.Length > 2) ? line.Substring(line.IndexOf(args[1], afterTool) + args[1].Length + 1) : string.Empty;
 
 				Console.WriteLine();
 				Console.WriteLine("background.exe v1.1\thttp://utils.example/");

@@ -56,9 +56,10 @@ namespace Background
 		{
 			if( _tweener == null){ return;}
 			
-			// Waits for the tween to finish naturally; a tween with an infinite duration would
-			// keep this waiting, and the token is not observed.
-			await UniTask.WaitUntil(()=> _tweener == null || _tweener.IsComplete());
+			// Waits for the tween to finish naturally, or to be killed at its end or with its linked
+			// object; a tween with an infinite duration would keep this waiting, and the token is
+			// not observed.
+			await UniTask.WaitUntil(()=> _tweener == null || !_tweener.IsActive() || _tweener.IsComplete());
 			_tweener?.Complete();
 			
 			if(_transformTarget != null){ _transformTarget.localScale = _startingScale;}

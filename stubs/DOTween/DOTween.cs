@@ -200,8 +200,10 @@ namespace DG.Tweening
             tween.killed = true;
         }
 
-        /// <summary>True once the tween has ended, killed or not.</summary>
-        public static bool IsComplete(this Tween tween) => tween.completed;
+        /// <summary>True once the tween has ended; a killed tween, auto-killed at its end too, is invalid and answers false.</summary>
+        public static bool IsComplete(this Tween tween) => !tween.killed && tween.completed;
+
+        public static bool IsActive(this Tween tween) => !tween.killed;
     }
 
     /// <summary>The hidden component whose Update advances every live tween.</summary>

@@ -25,7 +25,13 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public bool Create() => true;
+        private bool _created;
+
+        public bool Create() => _created = true;
+
+        public void Release() => _created = false;
+
+        public bool IsCreated() => _created;
 
         public void DiscardContents()
         {
