@@ -59,7 +59,7 @@ namespace Tests
             Engine(() =>
             {
                 fade.InjectGoParent(effect.gameObject);
-                fade.OnInstantinated();
+                fade.OnInstantiated();
                 fade.SetEffectFactor(0);
                 fade.TransitionToEffectFactorAsync(1, default).Forget();
             });

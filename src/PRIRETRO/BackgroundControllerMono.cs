@@ -11,7 +11,7 @@ namespace PRIRETRO
     using UnityEngine;
     using Zenject;
 
-    // each BGControllerMono relgulates background movement in one part (place) of bg space, contianing single, main, full screen BG handler
+    // each BackgroundControllerMono regulates background movement in one part (place) of bg space, containing a single, main, full screen BG handler
     public class BackgroundControllerMono : MonoBehaviour, IBackgroundPlace
     {
         /// <summary>
@@ -66,7 +66,7 @@ namespace PRIRETRO
         [Inject]
         private BackgroundManager _backgroundManager;
 
-        private CancellationTokenSource _trainsitionCts;
+        private CancellationTokenSource _transitionCts;
 
         /// <summary>
         /// Modifiers remove themselves from this list through DestroyInit, so iterate over a copy
@@ -124,8 +124,9 @@ namespace PRIRETRO
 
         private bool transitionActiveFlag = false;
         /// <summary>
-        /// Starts at most one transition at a time. The flag is raised inside Update1 before its
-        /// first await, so later frames skip until the transition finishes and lowers it.
+        /// Starts at most one transition at a time. The flag is raised inside
+        /// TransitionToNextQueuedBackgroundAsync before its first await, so later frames skip until
+        /// the transition finishes and lowers it.
         /// </summary>
         private void Update()
         {
@@ -139,10 +140,10 @@ namespace PRIRETRO
                 return;
             }
 
-            Update1().Forget();
+            TransitionToNextQueuedBackgroundAsync().Forget();
         }
 
-        public async UniTask Update1()
+        public async UniTask TransitionToNextQueuedBackgroundAsync()
         {
             if (queueBg.TryPeek(out var peekedBGUnsafe) && peekedBGUnsafe.ChangeMode == BackgroundChangeMode.ENQUEUE && !this.MAIN.IsNull())
             {
@@ -159,25 +160,25 @@ namespace PRIRETRO
             
             // Cancels a running transition. The one-frame yield lets its cancellation callbacks
             // run before the source is replaced.
-            _trainsitionCts?.Cancel();
-            if (_trainsitionCts != null)
+            _transitionCts?.Cancel();
+            if (_transitionCts != null)
             {
                 await UniTask.Yield();
             }
 
-            _trainsitionCts = TaskEx.Refresh(ref _trainsitionCts);
+            _transitionCts = TaskEx.Refresh(ref _transitionCts);
 
-            var immediateTransitionCts = _trainsitionCts;
+            var immediateTransitionCts = _transitionCts;
             var immediateTransitionToken = immediateTransitionCts.Token;
             // When this transition is cancelled, the field is cleared a frame later so the next
             // transition starts without yielding again.
             immediateTransitionToken.Register(async () =>
             {
-                if (_trainsitionCts != null)
+                if (_transitionCts != null)
                 {
                     await UniTask.Yield();
                 }
-                _trainsitionCts = null;
+                _transitionCts = null;
             });
 
             // Dequeued only after the new token exists, so a cancelled delay has already consumed
@@ -225,8 +226,8 @@ namespace PRIRETRO
             // not begin on unloaded data.
             await this.MAIN.PrepareToShowAsync(immediateTransitionCts.Token);
 
-            // Not awaited, so Update1 returns once preparation is done. The show and the cleanup
-            // continue in the background.
+            // Not awaited, so TransitionToNextQueuedBackgroundAsync returns once preparation is
+            // done. The show and the cleanup continue in the background.
             FinishedPreparationToShow(immediateTransitionCts.Token).Forget();
 
         }
@@ -250,7 +251,7 @@ namespace PRIRETRO
             DelayDestroyCurrentThrowaway(1000).Forget();
 
             // Resetting both lets Update dequeue the next change on the following frame.
-            this._trainsitionCts = null;
+            this._transitionCts = null;
             this.transitionActiveFlag = false;
         }
 

@@ -15,7 +15,7 @@ namespace PRIRETRO
         private UITransitionEffect uiTransition;
         public Texture texture;
 
-        public override void OnInstantinated()
+        public override void OnInstantiated()
         {
             uiTransition = goParent.GetOrAddComponent<UITransitionEffect>();
             uiTransition.effectMode = UITransitionEffect.EffectMode.Fade;

@@ -18,7 +18,7 @@ namespace PRIRETRO
         private UITransitionEffect uiTransition;
         public Texture texture;
 
-        public override void OnInstantinated()
+        public override void OnInstantiated()
         {
             // Reuses an existing UITransitionEffect on the parent so repeated setup does not stack
             // components.
@@ -42,8 +42,8 @@ namespace PRIRETRO
         public override bool IsTransitionShownState(bool show)
         {
             // Counts as shown only above 0.9, so a factor of exactly 0.9 reads as hidden.
-            bool isFADEDIn = uiTransition.effectFactor > 0.9;
-            return (goParent.activeSelf && isFADEDIn) == show;
+            bool isFadedIn = uiTransition.effectFactor > 0.9;
+            return (goParent.activeSelf && isFadedIn) == show;
         }
 
         public override UniTask TransitionToEffectFactorAsync(float showNormalized, CancellationToken cancellationToken)
@@ -60,7 +60,7 @@ namespace PRIRETRO
         }
 
         /// <summary>
-        /// The copy shares goParent but not uiTransition; OnInstantinated must run on it before any
+        /// The copy shares goParent but not uiTransition; OnInstantiated must run on it before any
         /// factor is set.
         /// </summary>
         public override TransitionEffectBase GetCopy()
@@ -121,7 +121,7 @@ namespace PRIRETRO
             Id = name;
         }
 
-        public virtual void OnInstantinated()
+        public virtual void OnInstantiated()
         {
         }
 

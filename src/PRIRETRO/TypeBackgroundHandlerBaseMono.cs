@@ -67,7 +67,7 @@ namespace PRIRETRO
             }
 
             TransitionStrategy.InjectGoParent(gameObject);
-            TransitionStrategy.OnInstantinated();
+            TransitionStrategy.OnInstantiated();
             TransitionStrategy.SetEffectFactor(0);
         }
 

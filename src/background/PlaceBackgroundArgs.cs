@@ -9,7 +9,7 @@ namespace Background
 		/// </summary>
 		public Object typeData;
 
-		public static PlaceBackgroundArgs FromChangeChangroundArgsCopy(ChangeBackgroundArgs args)
+		public static PlaceBackgroundArgs FromChangeBackgroundArgsCopy(ChangeBackgroundArgs args)
 		{
 			// A plain cast, not a copy: it throws InvalidCastException unless the argument already
 			// is a PlaceBackgroundArgs.
