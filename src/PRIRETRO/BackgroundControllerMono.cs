@@ -110,8 +110,7 @@ namespace PRIRETRO
             {
                 // Shows the cover straight away with no transition, so the place is never blank
                 // before the first queued change.
-                TypeBackgroundHandlerBaseMono defaultTransform = InstantiateSetShowAndStartPlay(this.defaultCoverSprite);
-                this.MAIN = defaultTransform;
+                this.MAIN = InstantiateSetShowAndStartPlay(this.defaultCoverSprite);
             }
         }
 
@@ -169,10 +168,9 @@ namespace PRIRETRO
             _transitionCts = TaskEx.Refresh(ref _transitionCts);
 
             var immediateTransitionCts = _transitionCts;
-            var immediateTransitionToken = immediateTransitionCts.Token;
             // When this transition is cancelled, the field is cleared a frame later so the next
             // transition starts without yielding again.
-            immediateTransitionToken.Register(async () =>
+            immediateTransitionCts.Token.Register(async () =>
             {
                 if (_transitionCts != null)
                 {

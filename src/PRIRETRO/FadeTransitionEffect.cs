@@ -101,7 +101,7 @@ namespace PRIRETRO
 
         public override TransitionEffectBase GetCopy()
         {
-            var copy = ScriptableObject.CreateInstance(typeof(FadeTransitionEffect)) as FadeTransitionEffect;
+            var copy = ScriptableObject.CreateInstance<FadeTransitionEffect>();
             copy.Id = Id;
             copy.duration = duration;
             copy.goParent = goParent;

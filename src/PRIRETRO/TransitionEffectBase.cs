@@ -65,7 +65,7 @@ namespace PRIRETRO
         /// </summary>
         public override TransitionEffectBase GetCopy()
         {
-            var copy = ScriptableObject.CreateInstance(typeof(InstantBlinkTransitionEffect)) as InstantBlinkTransitionEffect;
+            var copy = ScriptableObject.CreateInstance<InstantBlinkTransitionEffect>();
             copy.Id = Id;
             copy.duration = duration;
             copy.goParent = goParent;

@@ -25,15 +25,13 @@ namespace PRIRETRO
         public TransitionEffectBase GetById(string id)
         {
             // Returns the first match only, so a duplicated Id hides later entries.
-            var item = available.Find(e => e.Id.EqualsEx(id));
-            return item;
+            return available.Find(e => e.Id.EqualsEx(id));
         }
 
         public TransitionEffectBase GetByIdOrDefault([CanBeNull] string id)
         {
             // Null when neither the id nor defaultId is found.
-            var item = GetById(id) ?? GetById(defaultId);
-            return item;
+            return GetById(id) ?? GetById(defaultId);
         }
     }
 }

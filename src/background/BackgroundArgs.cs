@@ -1,4 +1,3 @@
-using Background;
 using UnityEngine;
 
 namespace Background
@@ -19,14 +18,13 @@ namespace Background
         /// </summary>
         public BackgroundArgs ShallowCopy()
         {
-            var copy = new BackgroundArgs
+            return new BackgroundArgs
             {
                 BgId = this.BgId,
                 coverTransitionTypeId = this.coverTransitionTypeId,
                 transitionDuration = this.transitionDuration,
                 transitionDelay = this.transitionDelay,
             };
-            return copy;
         }
     }
     

@@ -39,7 +39,7 @@ namespace Background
             // Modes other than REPLACE and ENQUEUE do nothing but still report success.
             if (_requestArgs.ChangeMode == BackgroundChangeMode.REPLACE)
             {
-                _backgroundManager.ChangeBackground((ChangeBackgroundArgs)_requestArgs);
+                _backgroundManager.ChangeBackground(_requestArgs);
             }
             else if (_requestArgs.ChangeMode == BackgroundChangeMode.ENQUEUE)
             {
@@ -59,7 +59,7 @@ namespace Background
                 return;
             }
 
-            _backgroundManager.ChangeBackground((ChangeBackgroundArgs)_prevArgs);
+            _backgroundManager.ChangeBackground(_prevArgs);
         }
     }
 }

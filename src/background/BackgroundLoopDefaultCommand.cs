@@ -3,7 +3,6 @@ using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Command = Commands.Command;
 
 namespace Background
 {

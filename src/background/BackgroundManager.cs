@@ -118,8 +118,7 @@ namespace Background
 		{
 			var placeBackgroundArgs = new PlaceBackgroundArgs();
 			placeBackgroundArgs.BgId = bgId;
-			var bgData = CreateBGTypeDataFromBGId(bgId);
-			placeBackgroundArgs.typeData = bgData;
+			placeBackgroundArgs.typeData = CreateBGTypeDataFromBGId(bgId);
 
 			return placeBackgroundArgs;
 		}
@@ -135,8 +134,7 @@ namespace Background
 			placeBackgroundArgs.PlaceName = args.PlaceName;
 			placeBackgroundArgs.coverTransitionTypeId = args.coverTransitionTypeId;
 
-			var bgData = CreateBGTypeDataFromBGId(placeBackgroundArgs.BgId);
-			placeBackgroundArgs.typeData = bgData;
+			placeBackgroundArgs.typeData = CreateBGTypeDataFromBGId(placeBackgroundArgs.BgId);
 
 			return placeBackgroundArgs;
 		}
@@ -158,8 +156,7 @@ namespace Background
 		[CanBeNull]
 		private Sprite GetSpriteByName(string backgroundName)
 		{
-			var sprite = _spriteStock.GetLibraryEntryByName(backgroundName)?.Sprite;
-			return sprite;
+			return _spriteStock.GetLibraryEntryByName(backgroundName)?.Sprite;
 		}
 
 		private VideoClip GetVideoFromName(string bgName)
